@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public enum GemColor
+{
+	None,
+	Red,
+	Green,
+	Blue,
+	Yellow,
+	White
+}

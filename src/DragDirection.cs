@@ -1,0 +1,8 @@
+public enum DragDirection
+{
+    None,
+    Left,
+    Right,
+    Up,
+    Down,
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface INamedClip {
+	string name { get; }
+	AudioClip clip { get; }
+	float volume { get; }
+}

@@ -1,0 +1,10 @@
+public enum LanguageCode
+{
+	EN,
+	PL,
+	DE,
+	FR,
+	ES,
+	JP,
+	KO
+}

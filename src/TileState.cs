@@ -1,0 +1,6 @@
+public enum TileState
+{
+	Inactive,
+	Active,
+	Selected
+}
