@@ -879,7 +879,7 @@ public class Board : MonoBehaviour
 			_highlightColors(true);
 			_textTip.updateTranslation(true);
 		}
-		else if (_tileViews[x, y].state == TileState.Disabled)
+		else if (_tileViews[x, y].state == TileState.Inactive)
 		{
 			_selectColor(GemColor.None);
 			if (_selected1X != -1)
