@@ -190,7 +190,8 @@ public class GUIManager : MonoBehaviour {
             GameController.instance.players[i] = new Player
             {
                 name = f.field.text,
-                cards = c
+                cards = c,
+                isAI = f.aiToggle.isOn
             };
             //associate fields with each player
             f.player = GameController.instance.players[i];

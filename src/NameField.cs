@@ -28,6 +28,8 @@ public class NameField : MonoBehaviour
 			field.onEndEdit.AddListener(_endEdit);
             field.onValueChanged.AddListener(_valueChanged);
 		}
+		if (aiToggle)
+			aiToggle.onValueChanged.AddListener(_toggle);
 	}
 
 	void Start()
@@ -64,7 +66,7 @@ public class NameField : MonoBehaviour
 			field.text = text.Remove(charLimit);
 		}
 		if(player != null)
-			player.name = text;
+			player.name = field.text;
 
 	}
 

@@ -25,6 +25,12 @@ namespace UnityEngine
 		/// <summary>Registers the builder of a scene, as the engine's build settings list it.</summary>
 		public static void RegisterScene(int index, Action build) { scenes[index] = build; }
 
+		/// <summary>Makes go a prefab: an asset that is not in the world and is only cloned.</summary>
+		public static GameObject Asset(GameObject go) { go.asset = true; return go; }
+
+		/// <summary>The objects at the top of the hierarchy, in the order they were made.</summary>
+		public static IEnumerable<GameObject> Roots() { return objects.Where(g => !g.transform.parent && !g.asset).ToList(); }
+
 		/// <summary>Destroys every object and starts the clock again, for a new run.</summary>
 		public static void Reset()
 		{
@@ -129,23 +135,32 @@ namespace UnityEngine
 		{
 			if (o is GameObject go)
 			{
+				if (go.transform.parent) go.transform.parent.children.Remove(go.transform);
 				foreach (var child in go.transform.children.ToList())
 					DestroyNow(child.gameObject);
-				foreach (var c in go.components.ToList())
-					DestroyNow(c);
-				if (go.transform.parent) go.transform.parent.children.Remove(go.transform);
+				foreach (var c in go.components)
+					Ending(c);
 				objects.Remove(go);
 				go.destroyed = true;
 			}
 			else if (o is Component c)
 			{
-				if (c is Behaviour b && b.enabledState) { b.enabledState = false; Messages.Send(b, "OnDisable"); }
-				if (c is Behaviour a && a.awoken) Messages.Send(a, "OnDestroy");
-				if (c is Behaviour r) r.routines.Clear();
+				Ending(c);
 				c.gameObject.components.Remove(c);
-				c.destroyed = true;
 			}
 			else o.destroyed = true;
+		}
+
+		/// <summary>A component's last messages: OnDisable if it was enabled, OnDestroy if it had awoken.</summary>
+		static void Ending(Component c)
+		{
+			if (c is Behaviour b)
+			{
+				if (b.enabledState) { b.enabledState = false; Messages.Send(b, "OnDisable"); }
+				if (b.awoken) Messages.Send(b, "OnDestroy");
+				b.routines.Clear();
+			}
+			c.destroyed = true;
 		}
 
 		/// <summary>

@@ -121,6 +121,8 @@ namespace UnityEngine
 			return default(T);
 		}
 
+		public T[] GetComponents<T>() { return gameObject.components.OfType<T>().ToArray(); }
+
 		public T GetComponentInChildren<T>()
 		{
 			var own = GetComponent<T>();
