@@ -37,8 +37,8 @@ public static class Host
 	public static void Execute(string line)
 	{
 		// A PATH with spaces is written in double quotes; TEXT is the rest of the line.
-		var tokens = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Cast<Match>().ToArray();
-		var words = tokens.Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
+		var tokens = Regex.Matches(line, "(?:\"[^\"]*\"|[^\\s\"])+").Cast<Match>().ToArray();
+		var words = tokens.Select(m => m.Value.Replace("\"", "")).ToArray();
 		if (words.Length == 0 || words[0].StartsWith("#")) return;
 		try
 		{

@@ -32,16 +32,30 @@ public abstract class GameTest
 			Host.Execute(line);
 	}
 
-	protected static GameObject Go(string path) { return Host.Find(path); }
-	protected static T Get<T>(string path) { return Host.Find(path).GetComponent<T>(); }
+	protected static GameObject Go(string path) { return Host.Find(path.Replace("\"", "")); }
+	protected static T Get<T>(string path) { return Go(path).GetComponent<T>(); }
 	protected static string Text(string path) { return Get<Text>(path).text; }
-	protected static bool Active(string path) { return Host.Find(path).activeInHierarchy; }
+	protected static bool Active(string path) { return Go(path).activeInHierarchy; }
 	protected static Board board { get { return Board.instance; } }
 	protected static GameController game { get { return GameController.instance; } }
 	protected const string Fields = "\"GUI/Players/Scroll View/Viewport/Container/Container\"";
 	protected static string Tile(int x, int y) { return "Board/#" + (9 * y + x); }
 	protected static string Mesh(string path) { return Get<MeshFilter>(path).mesh.name; }
 	protected static string GemMesh(int x, int y) { return Mesh(Tile(x, y) + "/#0"); }
+
+	protected static bool Playing(string clip)
+	{
+		return UnityEngine.Object.FindObjectsOfType<AudioSource>().Any(a => a.isPlaying && a.clip.name == clip);
+	}
+
+	protected static bool Same(Quaternion a, Quaternion b) { return Math.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w) > .9999f; }
+
+	protected static CardView CardOf(Player player)
+	{
+		return UnityEngine.Object.FindObjectsOfType<CardView>().First(v => v.player == player);
+	}
+
+	protected static TileView TileAt(int x, int y) { return Get<TileView>(Tile(x, y)); }
 
 	/// <summary>From the menu to the first move of a match, windows closed.</summary>
 	protected void StartMatch(bool elimination = false, string setup = "")
