@@ -151,4 +151,104 @@ public class JobTests : GameTest
 		Assert.Equal(player.name, Text("GUI/LeaderBoard/SettingsContent/Scroll View/Viewport/GameObject/Container/#0/Name"));
 		Assert.False(Go("Board").activeSelf);
 	}
+
+	[Fact]
+	public void EliminationMode()
+	{
+		StartMatch(true);
+		var player = board.currentPlayer;
+		var other = game.players.First(p => p != player);
+		PlayToAMatch();
+		Assert.True(Active("GUI/HUD/LossScreen"));
+		Do("wait 1\nclick GUI/HUD/LossScreen/ButtonContinue");
+		Assert.Equal(new[] { other, player }, game.rankedPlayers);
+		Assert.Equal(new[] { 1, 2 }, game.playerRanks);
+		Assert.True(Active("GUI/LeaderBoard"));
+		Assert.Equal(other.name, Text("GUI/LeaderBoard/SettingsContent/Scroll View/Viewport/GameObject/Container/#0/Name"));
+	}
+
+	[Fact]
+	public void BlockedCards()
+	{
+		StartMatch();
+		var player = board.currentPlayer;
+		board.gemCount[GemColor.None] = 4;
+		board.gemCount[GemColor.Blue] = 76;
+		Do("click Gems/Yellow\nclick " + Tile(5, 4) + "\nwait 3");
+		Assert.True(player.cards[0].blocked);
+		Assert.True(Active("GUI/HUD/LossScreen"));
+		Assert.True(CardOf(player).transform.FindChild("RedLight").gameObject.activeSelf);
+		Assert.True(CardOf(player).cross.activeSelf);
+	}
+
+	[Fact]
+	public void AiPlayersMoveByThemselvesAlsoInASecondMatch()
+	{
+		StartMatch(false, "click " + Fields + "/#1/AI");
+		var ai = game.players[1];
+		Assert.Same(ai, board.currentPlayer);
+		Assert.False(Active("GUI/TurnWindow"));
+		Assert.True(Get<TableButton>(Bar + "button_slot_02/button_yes_01/Button_Yes_01").disabled);
+		Do("wait 6.5");
+		Assert.Equal(79, board.gemCount[GemColor.None]);
+		Do("click GUI/TurnWindow/ButtonOK\nkey Escape\nclick GUI/PauseWindow/ButtonMenu");
+		StartMatch();
+		Assert.True(game.players[1].isAI);
+		if (!board.currentPlayer.isAI)
+			Place(GemColor.Red, 5, 4);
+		int empty = board.gemCount[GemColor.None];
+		Do("wait 6.5");
+		Assert.Equal(empty - 1, board.gemCount[GemColor.None]);
+	}
+
+	[Fact]
+	public void Timer()
+	{
+		Do("click GUI/PlayersNumber/ButtonSettings\nclick GUI/Settings/Timer\nclick GUI/Settings/ButtonsPanel/ButtonReturn");
+		StartMatch();
+		Assert.True(Active("GUI/HUD/TimeBar"));
+		var player = board.currentPlayer;
+		Do("wait 4");
+		Assert.Same(player, board.currentPlayer);
+		Assert.InRange(Get<Slider>("GUI/HUD/TimeBar").value, .1f, .3f);
+		Do("wait 1.2");
+		Assert.NotSame(player, board.currentPlayer);
+	}
+
+	[Fact]
+	public void RotateTheBoard()
+	{
+		StartMatch();
+		Do("click GUI/HUD/ButtonRight");
+		Assert.True(Playing("sound rotateBoard"));
+		Do("wait 1");
+		Assert.True(Same(Quaternion.Euler(90, 90, 0), Go("Board").transform.rotation));
+		Assert.True(Same(Quaternion.Euler(0, -180, 0), Go(Bar + "gear_02").transform.rotation));
+		Do("click GUI/HUD/ButtonLeft\nwait 1");
+		Assert.True(Same(Quaternion.Euler(90, 0, 0), Go("Board").transform.rotation));
+		Do("drag GUI/HUD/Gear 300 0");
+		Assert.True(Playing("sound gearClink"));
+		Do("wait 1");
+		Assert.True(Same(Quaternion.Euler(90, -90, 0), Go("Board").transform.rotation));
+		Assert.True(Same(Quaternion.Euler(0, -90, 0), Go(Bar + "gear_01").transform.rotation));
+	}
+
+	[Fact]
+	public void CardCarousel()
+	{
+		StartMatch();
+		var player = board.currentPlayer;
+		CardView centred() { return Object.FindObjectsOfType<CardView>().OrderBy(v => Mathf.Abs(v.transform.localPosition.x)).First(); }
+		Do("wait 1");
+		Assert.Same(player, centred().player);
+		Assert.True(CardOf(player).transform.FindChild("Focus").gameObject.activeSelf);
+		Assert.Equal(player.name, CardOf(player).transform.FindChild("Name").GetComponent<Text>().text);
+		Do("drag Carousel 300 0\nwait 1");
+		Assert.NotSame(player, centred().player);
+		Do("click " + Bar + "button_focus\nwait 1");
+		Assert.Same(player, centred().player);
+		Do("click Carousel\nclick Carousel\nwait 1");
+		Assert.True(Get<Carousel>("Carousel").isHolding);
+		Assert.Equal(2, centred().transform.localScale.x, 3);
+	}
 }
