@@ -251,4 +251,154 @@ public class JobTests : GameTest
 		Assert.True(Get<Carousel>("Carousel").isHolding);
 		Assert.Equal(2, centred().transform.localScale.x, 3);
 	}
+
+	[Fact]
+	public void RankingAndEnd()
+	{
+		Do("click GUI/PlayersNumber/Players/Button_plus");
+		StartMatch();
+		var player = board.currentPlayer;
+		int[] moves = { 5, 4, 4, 5, 4, 6, 6, 4, 4, 3, 4, 2, 7, 4, 3, 4, 2, 4 };
+		for (int i = 0; i < moves.Length; i += 2)
+			Place(i % 6 == 0 ? GemColor.Red : GemColor.Yellow, moves[i], moves[i + 1]);
+		Do("click Gems/Red\nclick " + Tile(8, 4) + "\nwait 3\nclick GUI/HUD/WinScreen/ButtonContinue");
+		var ranks = "GUI/LeaderBoard/SettingsContent/Scroll View/Viewport/GameObject/Container";
+		Assert.Equal(1, Go(ranks).transform.childCount);
+		Assert.Equal("1.", Text(ranks + "/#0/Rank"));
+		Assert.Equal(player.name, Text(ranks + "/#0/Name"));
+		Do("click GUI/LeaderBoard/ButtonsPanel/ButtonContinue");
+		Assert.False(Active("GUI/LeaderBoard"));
+		Assert.True(Active("Board"));
+		Do("click GUI/TurnWindow/ButtonOK\nkey Escape\nclick GUI/PauseWindow/ButtonMenu");
+		Assert.True(Active("GUI/PlayersNumber"));
+		Assert.False(Active("Board"));
+		Assert.Equal(2, output.ToString().Split("interstitial shown").Length - 1);
+	}
+
+	[Fact]
+	public void Settings()
+	{
+		Do("click GUI/PlayersNumber/ButtonSettings");
+		foreach (var toggle in new[] { "Sounds", "Music", "Tips", "Timer", "Objective", "Accept" })
+			Do("click GUI/Settings/" + toggle);
+		Assert.Equal(new[] { 0, 0, 0, 1, 0, 1 }, new[] { "gameSounds", "gameMusic", "moves", "timer", "objective", "accept" }.Select(k => PlayerPrefs.GetInt(k, -1)));
+		Assert.False(Get<SoundManager>("SoundManager").SoundsOn);
+		Assert.False(Playing("music menu"));
+		Do("click GUI/Settings/ButtonsPanel/ButtonReturn\nclick GUI/PlayersNumber/ButtonSettings");
+		Assert.False(Get<Toggle>("GUI/Settings/Sounds").isOn);
+		Assert.True(Get<Toggle>("GUI/Settings/Accept").isOn);
+		Assert.Equal("toggle off", Get<Image>("GUI/Settings/Sounds").sprite.name);
+		Do("click GUI/Settings/ButtonRevertScreen");
+		Assert.Equal(ScreenOrientation.PortraitUpsideDown, Screen.orientation);
+	}
+
+	[Fact]
+	public void Language()
+	{
+		Do("click GUI/PlayersNumber/ButtonSettings\nclick GUI/Settings/Language/Flags/DE");
+		Assert.Equal("Normal spielen", Text("GUI/PlayersNumber/ButtonPlayNormal/Text"));
+		Do("click GUI/Settings/ButtonsPanel/ButtonReturn\nclick GUI/PlayersNumber/ButtonSettings");
+		Assert.True(Get<Toggle>("GUI/Settings/Language/Flags/DE").isOn);
+		Assert.False(Get<Toggle>("GUI/Settings/Language/Flags/EN").isOn);
+		Do("click GUI/Settings/Language/Flags/JP");
+		Assert.Equal("font JP", Get<Text>("GUI/Settings/Title").font.name);
+		Do("drag GUI/Settings/Language/Flags/EN 150 0");
+		Assert.Equal("KO", Go("GUI/Settings/Language/Flags").transform.GetChild(0).name);
+		Assert.True(Get<Toggle>("GUI/Settings/Language/Flags/JP").isOn);
+		Engine.PointerOver(Go("GUI/Settings/Language/Flags/FR"));
+		Get<FlagCarousel>("GUI/Settings/Language/Flags").OnPointerClick(new PointerEventData(EventSystem.current));
+		Assert.Equal(LanguageCode.FR, I18N.instance.gameLang);
+	}
+
+	[Fact]
+	public void SoundAndMusic()
+	{
+		Assert.True(Playing("music menu"));
+		Do("click GUI/PlayersNumber/ButtonPlayNormal");
+		Assert.True(Playing("sound uiButton"));
+		Do("click GUI/Players/ButtonStart\nclick GUI/StartTip/ButtonOK\nclick GUI/TurnWindow/ButtonOK\nwait 1");
+		Assert.False(Playing("music menu"));
+		Assert.True(Playing("crowd"));
+		var first = Playing("music game 1") ? "music game 1" : "music game 2";
+		Do("wait 18.5");
+		Assert.True(Playing(first == "music game 1" ? "music game 2" : "music game 1"));
+		SoundManager.Play("win");
+		SoundManager.Play("laugh");
+		Assert.True(Playing("sound win") && Playing("sound laugh"));
+		Do("wait 1\nclick " + Bar + "menu_help_01/button_help_01");
+		Assert.True(Active("GUI/Help"));
+		Assert.True(Playing("sound uiButton"));
+	}
+
+	[Fact]
+	public void PauseAndExit()
+	{
+		Do("click GUI/PlayersNumber/ButtonSettings\nclick GUI/Settings/Accept\nclick GUI/Settings/ButtonsPanel/ButtonReturn");
+		StartMatch();
+		Assert.True(Go("GUI/TurnWindow/Tip/AcceptTip").activeSelf);
+		Do("click Gems/Red\nclick " + Tile(5, 4) + "\nkey Escape");
+		Assert.Equal(0, Go(Tile(5, 4)).transform.childCount);
+		Assert.False(Active("GUI/PauseWindow"));
+		Do("key Escape");
+		Assert.True(Active("GUI/PauseWindow"));
+		Do("click GUI/PauseWindow/ButtonResume");
+		Assert.False(Active("GUI/PauseWindow"));
+		Do("key Escape\nclick GUI/PauseWindow/ButtonMenu\nclick GUI/PlayersNumber/ButtonExit\nclick GUI/ExitWindow/ButtonYes");
+		Assert.True(Engine.quit);
+	}
+
+	[Fact]
+	public void RateAndFullGame()
+	{
+		game.rateWindowFreq = 1;
+		StartMatch();
+		Do("key Escape\nclick GUI/PauseWindow/ButtonMenu");
+		Assert.True(Active("GUI/RateUs"));
+		Assert.False(Active("GUI/PlayersNumber/ButtonExit"));
+		Do("click GUI/RateUs/ButtonRate");
+		Assert.Equal(1, PlayerPrefs.GetInt("isRated"));
+		Assert.Contains("open market://details?id=" + Application.bundleIdentifier, output.ToString());
+		Assert.True(Active("GUI/PlayersNumber/ButtonExit"));
+		StartMatch();
+		Do("key Escape\nclick GUI/PauseWindow/ButtonMenu\nclick GUI/PlayersNumber/ButtonFullGame");
+		Assert.False(Active("GUI/RateUs"));
+		Assert.Equal(3, output.ToString().Split("open market://details?id=").Length);
+	}
+
+	[Fact]
+	public void Shake()
+	{
+		StartMatch();
+		Place(GemColor.Red, 5, 4);
+		var gems = Object.FindObjectsOfType<Rigidbody>();
+		var before = gems.Select(g => g.velocity).ToArray();
+		Do("key S");
+		Assert.All(gems.Zip(before), p => Assert.NotEqual(p.Second, p.First.velocity));
+		Do("wait 1");
+		before = gems.Select(g => g.velocity).ToArray();
+		Input.acceleration = new Vector3(0, 0, 1);
+		Do("wait .1");
+		Assert.All(gems.Zip(before), p => Assert.NotEqual(p.Second, p.First.velocity));
+	}
+
+	[Fact]
+	public void TextAndInputHelpers()
+	{
+		Do("click GUI/PlayersNumber/ButtonPlayNormal\nclick " + Fields + "/#1/AI");
+		Assert.True(Get<Toggle>(Fields + "/#1/AI").isOn);
+		Do("drag " + Fields + "/#1/AI 0 100");
+		Assert.True(Get<Toggle>(Fields + "/#1/AI").isOn);
+		Assert.Equal(100, Get<RectTransform>(Fields).anchoredPosition.y);
+		Do("type " + Fields + "/#0/InputField Abcdefghijkl\nclick GUI/Players/ButtonStart\nclick GUI/StartTip/ButtonOK\nwait 1");
+		Assert.Equal("Abcdef...", CardOf(game.players[0]).transform.FindChild("Name").GetComponent<Text>().text);
+		Assert.InRange(float.Parse(Text("GUI/HUD/FPS")), 50, 61);
+		Assert.False(Active("GUI/TurnWindow/Tip/AcceptTip"));
+		Engine.PointerDown(Go("Gems/Blue"));
+		Engine.PointerMove(new Vector2(0, 60), Go(Tile(4, 5)));
+		Engine.Frame();
+		var shadow = Go("HoldedGemShadow").transform.position;
+		Assert.Equal(Go(Tile(4, 5)).transform.position.x, shadow.x, 3);
+		Assert.Equal(0, shadow.y);
+		Engine.PointerUp();
+	}
 }

@@ -44,6 +44,7 @@ namespace UnityEngine
 			keys.Clear();
 			Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2);
 			Input.acceleration = Vector3.zero;
+			Screen.orientation = ScreenOrientation.Portrait;
 			_over = _pressed = _uiPressObject = null;
 			_pointer = null;
 		}

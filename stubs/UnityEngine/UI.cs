@@ -79,10 +79,10 @@ namespace UnityEngine.EventSystems
 		}
 	}
 
-	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag }
+	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, BeginDrag, EndDrag }
 
-	/// <summary>Passes the pointer's events on to the listeners set for them.</summary>
-	public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IDragHandler
+	/// <summary>Handles every pointer event, passing each on to the listeners set for it.</summary>
+	public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
 	{
 		public class TriggerEvent : UnityEvent<BaseEventData> { }
 		public class Entry { public EventTriggerType eventID; public TriggerEvent callback = new TriggerEvent(); }
@@ -94,7 +94,10 @@ namespace UnityEngine.EventSystems
 		}
 		public void OnPointerDown(PointerEventData eventData) { Send(EventTriggerType.PointerDown, eventData); }
 		public void OnPointerUp(PointerEventData eventData) { Send(EventTriggerType.PointerUp, eventData); }
+		public void OnPointerClick(PointerEventData eventData) { Send(EventTriggerType.PointerClick, eventData); }
+		public void OnBeginDrag(PointerEventData eventData) { Send(EventTriggerType.BeginDrag, eventData); }
 		public void OnDrag(PointerEventData eventData) { Send(EventTriggerType.Drag, eventData); }
+		public void OnEndDrag(PointerEventData eventData) { Send(EventTriggerType.EndDrag, eventData); }
 	}
 }
 
