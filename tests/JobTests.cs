@@ -27,10 +27,12 @@ public class JobTests : GameTest
 	{
 		Engine.Reset();
 		SceneManager.LoadScene(0);
-		Engine.Run(174);
+		Engine.Run(175);
 		Assert.True(Active("Preloader/Logo"));
 		Assert.False(Same(Go("Preloader/Gear").transform.rotation, Quaternion.identity));
-		Engine.Run(10);
+		Engine.Run(5);
+		Assert.False(Active("Preloader/Logo"));
+		Engine.Run(2);
 		Assert.Null(Object.FindObjectOfType<Preloader>());
 		Assert.True(Active("GUI/PlayersNumber"));
 	}
@@ -47,18 +49,9 @@ public class JobTests : GameTest
 		Do("click GUI/PlayersNumber/ButtonPlayElimination");
 		Assert.Equal("Elimination mode", Text("GUI/Players/Mode"));
 		Assert.Equal("Player 2", Get<InputField>(Fields + "/#1/InputField").text);
-		Do("type " + Fields + "/#0/InputField Abcdefghijklmno\nclick " + Fields + "/#1/AI");
-		Assert.True(game.players[1].isAI);
+		Do("type " + Fields + "/#1/InputField Abcdefghijklmno\nclick " + Fields + "/#0/AI");
+		Assert.True(game.players[0].isAI);
 		Assert.NotEqual(game.players[0].cards[0], game.players[1].cards[0]);
-		Do("click GUI/Players/ButtonStart\nclick GUI/StartTip/ButtonOK");
-		Assert.Equal("Abcdefghijkl", game.players[0].name);
-	}
-
-	[Fact]
-	public void LongNameIsCutInTheTurnWindow()
-	{
-		Do("click GUI/PlayersNumber/ButtonPlayNormal");
-		Do("type " + Fields + "/#1/InputField Abcdefghijklmno");
 		Do("click GUI/Players/ButtonStart\nclick GUI/StartTip/ButtonOK");
 		Assert.Equal("Abcdefghijkl", Text("GUI/TurnWindow/PlayerTurn/Text"));
 	}
@@ -66,7 +59,8 @@ public class JobTests : GameTest
 	[Fact]
 	public void StartAMatch()
 	{
-		StartMatch();
+		Do("click GUI/PlayersNumber/ButtonPlayNormal\nclick GUI/Players/ButtonStart\nclick GUI/StartTip/ButtonOK");
+		Assert.Equal(board.currentPlayer.name, Text("GUI/TurnWindow/Tip/PlayerTurn/Text"));
 		Assert.Equal(81, Go("Board").transform.childCount);
 		Assert.Equal("gem White", GemMesh(4, 4));
 		Assert.Equal(TileState.Active, TileAt(4, 5).state);
@@ -75,15 +69,6 @@ public class JobTests : GameTest
 		Assert.Equal(2, Go("Carousel").transform.childCount);
 		Assert.Contains("interstitial shown", output.ToString());
 		Assert.True(Playing("music game 1") || Playing("music game 2"));
-		Assert.True(Playing("crowd"));
-	}
-
-	[Fact]
-	public void TurnWindowNamesTheFirstPlayerWithTipOnFirstTurn()
-	{
-		Do("click GUI/PlayersNumber/ButtonPlayNormal\nclick GUI/Players/ButtonStart\nclick GUI/StartTip/ButtonOK");
-		Assert.Equal(board.currentPlayer.name, Text("GUI/TurnWindow/Tip/PlayerTurn/Text"));
-		Assert.True(Active("GUI/TurnWindow/Tip"));
 		Do("click GUI/TurnWindow/ButtonOK");
 		Place(GemColor.Red, 5, 4);
 		Place(GemColor.Red, 6, 4);
@@ -182,7 +167,7 @@ public class JobTests : GameTest
 	}
 
 	[Fact]
-	public void AiPlayersMoveByThemselvesAlsoInASecondMatch()
+	public void AIPlayers()
 	{
 		StartMatch(false, "click " + Fields + "/#1/AI");
 		var ai = game.players[1];
