@@ -172,7 +172,6 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.done = true; routines.Remove(routine); } }
-		public void StopAllCoroutines() { routines.Clear(); }
 	}
 
 	public class YieldInstruction { }

@@ -21,7 +21,6 @@ namespace UnityEngine
 		public FilterMode filterMode;
 		public Texture2D(int width, int height) { this.width = width; this.height = height; _pixels = new Color[width * height]; }
 		public void SetPixel(int x, int y, Color color) { if (x < width && y < height) _pixels[y * width + x] = color; }
-		public Color GetPixel(int x, int y) { return _pixels[y * width + x]; }
 		public void Apply() { }
 	}
 
@@ -29,7 +28,6 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, Texture> _textures = new Dictionary<string, Texture>();
 		public void SetTexture(string property, Texture texture) { _textures[property] = texture; }
-		public Texture GetTexture(string property) { return _textures.TryGetValue(property, out var t) ? t : null; }
 	}
 
 	public class MeshFilter : Component
@@ -70,7 +68,6 @@ namespace UnityEngine
 		public string state;
 		public bool isInitialized { get { return isActiveAndEnabled; } }
 		public void SetBool(string name, bool value) { _bools[name] = value; }
-		public bool GetBool(string name) { return _bools.TryGetValue(name, out var v) && v; }
 		public void Play(string stateName, int layer, float normalizedTime) { state = stateName; }
 	}
 
@@ -107,7 +104,6 @@ namespace UnityEngine
 	{
 		public Collider collider;
 		public Vector3 point;
-		public Transform transform { get { return collider.transform; } }
 	}
 
 	public struct LayerMask
@@ -198,7 +194,6 @@ namespace UnityEngine
 
 		public static int GetInt(string key, int defaultValue = 0) { return values.TryGetValue(key, out var v) ? int.Parse(v) : defaultValue; }
 		public static void SetInt(string key, int value) { values[key] = value.ToString(); Save(); }
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
 		public static void DeleteAll() { values.Clear(); Save(); }
 		public static void Save() { File.WriteAllLines(path, values.Select(p => p.Key + "=" + p.Value)); }
 	}

@@ -16,7 +16,6 @@ namespace UnityEngine
 		public Transform root { get { return _parent ? _parent.root : this; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
-		public int GetSiblingIndex() { return _parent ? _parent.children.IndexOf(this) : 0; }
 
 		public Transform FindChild(string name)
 		{
@@ -24,7 +23,6 @@ namespace UnityEngine
 				if (c.name == name) return c;
 			return null;
 		}
-		public Transform Find(string name) { return FindChild(name); }
 
 		public Vector3 position
 		{

@@ -208,9 +208,7 @@ namespace UnityEngine.UI
 
 	public class Slider : Selectable
 	{
-		public float minValue, maxValue = 1;
-		float _value;
-		public float value { get { return _value; } set { _value = Mathf.Clamp(value, minValue, maxValue); } }
+		public float value;
 	}
 
 	/// <summary>Dragging moves the content by the pointer's movement.</summary>
@@ -218,9 +216,8 @@ namespace UnityEngine.UI
 	{
 		public RectTransform content;
 		public Vector2 normalizedPosition;
-		public bool dragging { get; private set; }
-		public void OnBeginDrag(PointerEventData eventData) { dragging = true; }
+		public void OnBeginDrag(PointerEventData eventData) { }
 		public void OnDrag(PointerEventData eventData) { if (content) content.anchoredPosition += eventData.delta; }
-		public void OnEndDrag(PointerEventData eventData) { dragging = false; }
+		public void OnEndDrag(PointerEventData eventData) { }
 	}
 }
