@@ -248,6 +248,7 @@ public class JobTests : GameTest
 			Place(i % 6 == 0 ? GemColor.Red : GemColor.Yellow, moves[i], moves[i + 1]);
 		Do("click Gems/Red\nclick " + Tile(8, 4) + "\nwait 3\nclick GUI/HUD/WinScreen/ButtonContinue");
 		var ranks = "GUI/LeaderBoard/SettingsContent/Scroll View/Viewport/GameObject/Container";
+		Assert.True(Active("GUI/LeaderBoard"));
 		Assert.Equal(1, Go(ranks).transform.childCount);
 		Assert.Equal("1.", Text(ranks + "/#0/Rank"));
 		Assert.Equal(player.name, Text(ranks + "/#0/Name"));
