@@ -40,6 +40,8 @@ public static class Host
 		var tokens = Regex.Matches(line, "(?:\"[^\"]*\"|[^\\s\"])+").Cast<Match>().ToArray();
 		var words = tokens.Select(m => m.Value.Replace("\"", "")).ToArray();
 		if (words.Length == 0 || words[0].StartsWith("#")) return;
+		// Each touch starts at the middle of the screen.
+		Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2);
 		try
 		{
 			switch (words[0])
