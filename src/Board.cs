@@ -1662,6 +1662,8 @@ public class Board : MonoBehaviour
 
 				if (_animProgress >= 1)
 				{
+					// A turn of the gear may end at -90 or 360: the drags read 0, 90, 180 or 270
+					_angle = Mathf.Repeat(Mathf.Round(_angle), 360);
 					_endAnim();
 				}
 				else
