@@ -238,7 +238,6 @@ namespace UnityEngine
 		// The pointer: what it is over, what the mouse messages and the UI events went to.
 		static GameObject _over, _pressed, _uiPressObject, _uiPress, _uiDrag;
 		static bool _dragging;
-		static Vector3 _pressPosition;
 		static PointerEventData _pointer;
 
 		/// <summary>The objects under the pointer: the one it is over, then its parents.</summary>
@@ -284,7 +283,6 @@ namespace UnityEngine
 		public static void PointerDown(GameObject go)
 		{
 			PointerOver(go);
-			_pressPosition = Input.mousePosition;
 			_pointer = new PointerEventData(EventSystem.current) { position = Input.mousePosition, pressPosition = Input.mousePosition };
 			_pressed = HasCollider(go) ? go : null;
 			if (_pressed) SendMouse(go, "OnMouseDown");
@@ -303,7 +301,7 @@ namespace UnityEngine
 			if (_pointer == null) return;
 			_pointer.position = Input.mousePosition;
 			_pointer.delta = delta;
-			if (!_dragging && (Input.mousePosition - _pressPosition).magnitude >= 10)
+			if (!_dragging && (_pointer.position - _pointer.pressPosition).magnitude >= 10)
 			{
 				_uiDrag = Target<IDragHandler>(_uiPressObject);
 				Execute<IBeginDragHandler>(Target<IBeginDragHandler>(_uiPressObject), h => h.OnBeginDrag(_pointer));
