@@ -27,7 +27,7 @@ public class FPS : MonoBehaviour {
 		{
 			_fps = _frameCount / _dt ;
 			_frameCount = 0;
-			_dt -= 1.0f/_updateRate;
+			_dt = 0;
             _text.text = string.Format("{0:#.#}",_fps);
 		}
 	}

@@ -377,7 +377,7 @@ public class JobTests : GameTest
 		Assert.Equal(100, Get<RectTransform>(Fields).anchoredPosition.y);
 		Do("type " + Fields + "/#0/InputField Abcdefghijkl\nclick GUI/Players/ButtonStart\nclick GUI/StartTip/ButtonOK\nwait 1");
 		Assert.Equal("Abcdef...", CardOf(game.players[0]).transform.FindChild("Name").GetComponent<Text>().text);
-		Assert.InRange(float.Parse(Text("GUI/HUD/FPS")), 50, 61);
+		Assert.Equal("60", Text("GUI/HUD/FPS"));
 		Assert.False(Active("GUI/TurnWindow/Tip/AcceptTip"));
 		Engine.PointerDown(Go("Gems/Blue"));
 		Engine.PointerMove(new Vector2(0, 60), Go(Tile(4, 5)));
