@@ -221,15 +221,20 @@ public class JobTests : GameTest
 	[Fact]
 	public void CardCarousel()
 	{
+		Do("click GUI/PlayersNumber/Players/Button_plus");
 		StartMatch();
+		Place(GemColor.Red, 5, 4);
 		var player = board.currentPlayer;
 		CardView centred() { return Object.FindObjectsOfType<CardView>().OrderBy(v => Mathf.Abs(v.transform.localPosition.x)).First(); }
 		Do("wait 1");
+		Assert.Same(game.players[1], player);
 		Assert.Same(player, centred().player);
 		Assert.True(CardOf(player).transform.FindChild("Focus").gameObject.activeSelf);
 		Assert.Equal(player.name, CardOf(player).transform.FindChild("Name").GetComponent<Text>().text);
-		Do("drag Carousel 300 0\nwait 1");
-		Assert.NotSame(player, centred().player);
+		Do("click Carousel\nwait 1");
+		Assert.Same(player, centred().player);
+		Do("drag Carousel -300 0\nwait 1");
+		Assert.Same(game.players[2], centred().player);
 		Do("click " + Bar + "button_focus\nwait 1");
 		Assert.Same(player, centred().player);
 		Do("click Carousel\nclick Carousel\nwait 1");
