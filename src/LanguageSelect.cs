@@ -11,6 +11,17 @@ public class LanguageSelect : MonoBehaviour
 	public Toggle toggleJP;
 	public Toggle toggleKO;
 
+	void Awake()
+	{
+		toggleEN.onValueChanged.AddListener(b => { if (b) I18N.instance.gameLang = LanguageCode.EN; });
+		togglePL.onValueChanged.AddListener(b => { if (b) I18N.instance.gameLang = LanguageCode.PL; });
+		toggleDE.onValueChanged.AddListener(b => { if (b) I18N.instance.gameLang = LanguageCode.DE; });
+		toggleFR.onValueChanged.AddListener(b => { if (b) I18N.instance.gameLang = LanguageCode.FR; });
+		toggleES.onValueChanged.AddListener(b => { if (b) I18N.instance.gameLang = LanguageCode.ES; });
+		toggleJP.onValueChanged.AddListener(b => { if (b) I18N.instance.gameLang = LanguageCode.JP; });
+		toggleKO.onValueChanged.AddListener(b => { if (b) I18N.instance.gameLang = LanguageCode.KO; });
+	}
+
 	void OnEnable()
 	{
 		var code = I18N.instance.gameLang;

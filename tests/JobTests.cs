@@ -59,7 +59,9 @@ public class JobTests : GameTest
 	[Fact]
 	public void StartAMatch()
 	{
-		Do("click GUI/PlayersNumber/ButtonPlayNormal\nclick GUI/Players/ButtonStart\nclick GUI/StartTip/ButtonOK");
+		Do("click GUI/PlayersNumber/ButtonPlayNormal\nclick GUI/Players/ButtonStart");
+		Assert.True(Active("GUI/StartTip"));
+		Do("click GUI/StartTip/ButtonOK");
 		Assert.Equal(board.currentPlayer.name, Text("GUI/TurnWindow/Tip/PlayerTurn/Text"));
 		Assert.Equal(81, Go("Board").transform.childCount);
 		Assert.Equal("gem White", GemMesh(4, 4));
@@ -281,6 +283,9 @@ public class JobTests : GameTest
 		Assert.Equal("toggle off", Get<Image>("GUI/Settings/Sounds").sprite.name);
 		Do("click GUI/Settings/ButtonRevertScreen");
 		Assert.Equal(ScreenOrientation.PortraitUpsideDown, Screen.orientation);
+		Do("click GUI/Settings/ButtonsPanel/ButtonReturn\nclick GUI/PlayersNumber/ButtonPlayNormal\nclick GUI/Players/ButtonStart");
+		Assert.False(Active("GUI/StartTip"));
+		Assert.True(Active("GUI/TurnWindow"));
 	}
 
 	[Fact]
