@@ -1084,7 +1084,7 @@ public class Board : MonoBehaviour
 		else
 		{
 			gemCount[GemColor.None]--;
-			gemCount[_selectedColor]++;
+			gemCount[tiles[_selected1X, _selected1Y]]++;
 			_swapped1X = -1;
 			_swapped2X = -1;
 			_swapped1Y = -1;

@@ -120,8 +120,10 @@ public class RuleTests : GameTest
 		Do("click Szorti/Final_Scene/button_slot_01/button_no_01/Button_No_01\nwait 1");
 		Assert.Equal(0, Go(Tile(5, 4)).transform.childCount);
 		Assert.Same(player, board.currentPlayer);
-		Do("click Gems/Green\nclick " + Tile(5, 4) + "\nclick Szorti/Final_Scene/button_slot_02/button_yes_01/Button_Yes_01\nwait 1");
+		// A colour clicked while the move waits changes neither the gem nor its count.
+		Do("click Gems/Green\nclick " + Tile(5, 4) + "\nclick Gems/Red\nclick Szorti/Final_Scene/button_slot_02/button_yes_01/Button_Yes_01\nwait 1");
 		Assert.Equal("gem Green", GemMesh(5, 4));
+		Assert.Equal(new[] { 0, 1 }, new[] { board.gemCount[GemColor.Red], board.gemCount[GemColor.Green] });
 		Assert.NotSame(player, board.currentPlayer);
 		Assert.True(Active("GUI/TurnWindow"));
 	}
