@@ -1790,7 +1790,9 @@ public class Board : MonoBehaviour
 		// Accepting pending move
 		if (gemsSwapped || gemPlaced)
 		{
+			_timer = _maxTime;
 			_acceptMove();
+			return;
 		}
 		else
 		{

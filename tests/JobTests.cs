@@ -200,6 +200,10 @@ public class JobTests : GameTest
 		Assert.InRange(Get<Slider>("GUI/HUD/TimeBar").value, .1f, .3f);
 		Do("wait 1.2");
 		Assert.NotSame(player, board.currentPlayer);
+		// A move still waiting when the time runs out is accepted, and the turn passes once.
+		Do("click GUI/TurnWindow/ButtonOK\nwait 4\nclick Gems/Red\nclick " + Tile(5, 4) + "\nwait 1.5");
+		Assert.Equal(1, board.gemCount[GemColor.Red]);
+		Assert.Same(player, board.currentPlayer);
 	}
 
 	[Fact]
