@@ -243,6 +243,16 @@ public class JobTests : GameTest
 		Assert.Same(game.players[2], centred().player);
 		Do("click " + Bar + "button_focus\nwait 1");
 		Assert.Same(player, centred().player);
+		// A quick second click beside the centre focuses the card there.
+		for (int i = 0; i < 2; i++)
+		{
+			Input.mousePosition = new Vector3(870, 960);
+			Engine.PointerDown(Go("Carousel"));
+			Engine.Frame();
+			Engine.PointerUp();
+		}
+		Do("key Escape\nwait 1");
+		Assert.Same(game.players[2], centred().player);
 		Do("click Carousel\nclick Carousel\nwait 1");
 		Assert.True(Get<Carousel>("Carousel").isHolding);
 		Assert.Equal(2, centred().transform.localScale.x, 3);
