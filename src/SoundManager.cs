@@ -181,7 +181,8 @@ public class SoundManager : MonoBehaviour {
     }
     void Start()
     {
-        _init();
+        if (_instance != this)
+            _init();
     }
 
     public static void UpdateCroud()
