@@ -32,7 +32,7 @@ public class TextClamper : MonoBehaviour {
 		if (_text.preferredWidth > maxWitdh) {
 			
 			var c = new CharacterInfo();
-			if(!_text.font.GetCharacterInfo('.', out c))
+			if(!_text.font.GetCharacterInfo('.', out c, _text.fontSize, _text.fontStyle))
 				Debug.LogWarning("character '.' not found");
 
 			// Leaves room for three dots: width 100 with a dot advance of 5 leaves 85 for the
@@ -49,7 +49,7 @@ public class TextClamper : MonoBehaviour {
 				currWidth += c.advance;
 			}
 			if(i != text.Length)
-				_text.text = text.Remove(i-1)+"...";
+				_text.text = text.Remove(Mathf.Max(i-1, 0))+"...";
 			
 			// Updated only when the text was too wide.
 			_lastVal = _text.text;

@@ -400,7 +400,12 @@ public class JobTests : GameTest
 		Assert.True(Get<Toggle>(Fields + "/#1/AI").isOn);
 		Assert.Equal(100, Get<RectTransform>(Fields).anchoredPosition.y);
 		Do("type " + Fields + "/#0/InputField Abcdefghijkl\nclick GUI/Players/ButtonStart\nclick GUI/StartTip/ButtonOK\nwait 1");
-		Assert.Equal("Abcdef...", CardOf(game.players[0]).transform.FindChild("Name").GetComponent<Text>().text);
+		var name = CardOf(game.players[0]).transform.FindChild("Name").GetComponent<Text>();
+		Assert.Equal("Abcdef...", name.text);
+		name.GetComponent<RectTransform>().sizeDelta = new Vector2(20, 30);
+		name.text = "Abc";
+		Do("wait .1");
+		Assert.Equal("...", name.text);
 		Assert.Equal("60", Text("GUI/HUD/FPS"));
 		Assert.False(Active("GUI/TurnWindow/Tip/AcceptTip"));
 		Engine.PointerDown(Go("Gems/Blue"));
