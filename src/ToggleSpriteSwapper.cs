@@ -26,6 +26,6 @@ public class ToggleSpriteSwapper : MonoBehaviour {
         var t = GetComponent<Toggle>(); 
         if (t) isOn = t.isOn;
         // Keeps the sprites in step with later toggle changes.
-        t.onValueChanged.AddListener((b) => { isOn = b; });
+        if (t) t.onValueChanged.AddListener((b) => { isOn = b; });
     }
 }
