@@ -192,10 +192,10 @@ public class Carousel : MonoBehaviour
 			centerPos = (Input.mousePosition.x / Screen.width - .5f) * _size * .75f;
 
 		int closest = 0;
-		float distance = (-centerPos + transform.GetChild(0).localPosition.x >= 0 ? -centerPos + transform.GetChild(0).localPosition.x : centerPos - transform.GetChild(0).localPosition.x);
+		float distance = Mathf.Abs(transform.GetChild(0).localPosition.x - centerPos);
 		for (int i = 1; i < transform.childCount; i++)
 		{
-			float newDist = (-centerPos + transform.GetChild(i).localPosition.x >= 0) ? -centerPos + transform.GetChild(i).localPosition.x : centerPos - transform.GetChild(i).localPosition.x;
+			float newDist = Mathf.Abs(transform.GetChild(i).localPosition.x - centerPos);
 			if (newDist < distance)
 			{
 				closest = i;
