@@ -18,13 +18,13 @@ public abstract class BaseTileView : MonoBehaviour {
 		}
 	}
 
-	private bool _isNeightbor;
+	private bool _isHighlighted;
 	public bool isHighlighted {
 		get {
-			return _isNeightbor;
+			return _isHighlighted;
 		}
 		set {
-			_isNeightbor = value;
+			_isHighlighted = value;
 			state = state;
 		}
 	}
