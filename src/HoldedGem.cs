@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// class used to draw a card while dragging it
+/// class used to draw a gem while dragging it
 /// </summary>
 public class HoldedGem : MonoBehaviour {
 
