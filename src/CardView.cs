@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public class CardView : MonoBehaviour {
-	public UnityEngine.UI.Image check;
+	public Image check;
 	[SerializeField]
 	private Material _matNormal;
 	[SerializeField]
@@ -97,7 +97,7 @@ public class CardView : MonoBehaviour {
 			if (_checkProgress >= 1.0f) {
 				check.color = Color.white;
 			} else {
-				check.color = new Color(1, 1, 1, _checkProgress * 1);
+				check.color = new Color(1, 1, 1, _checkProgress);
 			}
 		}
 	}

@@ -231,7 +231,7 @@ public class GameController : MonoBehaviour {
         set
         {
             PlayerPrefs.SetInt("moves",value ? 1 : 0);
-            if ((Board.instance))
+            if (Board.instance)
                 Board.instance.setTipsActive(value);
         }
     }
@@ -241,7 +241,7 @@ public class GameController : MonoBehaviour {
         set
         {
             PlayerPrefs.SetInt("timer",value ? 1 : 0);
-            if ((Board.instance))
+            if (Board.instance)
             {
                 Board.instance.setTipsActive(value);
                 if (Board.instance.timeBar)
@@ -268,7 +268,7 @@ public class GameController : MonoBehaviour {
         set
         {
             PlayerPrefs.SetInt("objective", value ? 1 : 0);
-            if ((Board.instance))
+            if (Board.instance)
                 Board.instance.setTipsActive(value);
         }
     }

@@ -141,7 +141,7 @@ public class Gem : MonoBehaviour
 				{
 					_mesh.mesh = _color;
 					transform.rotation = Quaternion.Euler(Random.Range(-10f, 10f), Random.Range(-10f, 10f), Random.Range(-10f, 10f));
-					transform.localPosition = Vector3.Lerp(Vector3.back * 1, Vector3.zero, Mathf.Pow(_animProgress, 3));
+					transform.localPosition = Vector3.Lerp(Vector3.back, Vector3.zero, Mathf.Pow(_animProgress, 3));
 				}
 				break;
 			case AnimType.Swap:
