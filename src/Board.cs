@@ -1451,7 +1451,7 @@ public class Board : MonoBehaviour
 		_buttonRight.onClick.AddListener(rotateRight);
 		buttonFocus.button.onClick.AddListener(_focusOnCurrentPlayerCard);
 
-		_playerIndex = UnityEngine.Random.Range(0, GameController.instance.players.Length);
+		_playerIndex = Random.Range(0, GameController.instance.players.Length);
 		_nextPlayer();
 
 		for (int i = 0; i < _colorSelects.Length; ++i)
@@ -1461,7 +1461,7 @@ public class Board : MonoBehaviour
 
 		tiles = new GemColor[_w, _h];
 		_tileViews = new BaseTileView[_w, _h];
-		Vector2 position = (Vector2)(-new Vector3((_w - 1) * _tileOffset.x, (_h - 1) * _tileOffset.y) / 2);
+		Vector2 position = -new Vector3((_w - 1) * _tileOffset.x, (_h - 1) * _tileOffset.y) / 2;
 		for (int h = 0; h < _h; ++h)
 		{
 			position.x = (-(_w - 1) * _tileOffset.x / 2);
@@ -1532,7 +1532,7 @@ public class Board : MonoBehaviour
 				endRotation();
 			}
 
-			_gearAngle = (Mathf.Atan2(Input.mousePosition.y - (Screen.height * 0.65f), Input.mousePosition.x - Screen.width / 2) - _rotPos) * -57.29578f;
+			_gearAngle = (Mathf.Atan2(Input.mousePosition.y - (Screen.height * 0.65f), Input.mousePosition.x - Screen.width / 2) - _rotPos) * -Mathf.Rad2Deg;
 			if (_gearAngle < -180) // Righting
 			{
 				_gearAngle += 360f;
@@ -1668,8 +1668,7 @@ public class Board : MonoBehaviour
 				}
 				else
 				{
-					float f = 0f;
-					f = _oldAngle + (_angle - _oldAngle) * _rotationCurve.Evaluate(_animProgress);
+					float f = _oldAngle + (_angle - _oldAngle) * _rotationCurve.Evaluate(_animProgress);
 					transform.rotation = Quaternion.Euler(90, f, 0);
 					for (int i = 0; i < _rotElements.Length; ++i)
 					{
@@ -2101,40 +2100,40 @@ public class Board : MonoBehaviour
 		}
 
 		List<Vector2> redBest = new List<Vector2>();
-		int redMax = redValue.Min();
+		int redMin = redValue.Min();
 		for (int i = 0; i < fields.Count; ++i)
 		{
-			if (redValue[i] == redMax)
+			if (redValue[i] == redMin)
 			{
 				redBest.Add(fields[i]);
 			}
 		}
 
 		List<Vector2> greenBest = new List<Vector2>();
-		int greenMax = greenValue.Min();
+		int greenMin = greenValue.Min();
 		for (int i = 0; i < fields.Count; ++i)
 		{
-			if (greenValue[i] == greenMax)
+			if (greenValue[i] == greenMin)
 			{
 				greenBest.Add(fields[i]);
 			}
 		}
 
 		List<Vector2> blueBest = new List<Vector2>();
-		int blueMax = blueValue.Min();
+		int blueMin = blueValue.Min();
 		for (int i = 0; i < fields.Count; ++i)
 		{
-			if (blueValue[i] == blueMax)
+			if (blueValue[i] == blueMin)
 			{
 				blueBest.Add(fields[i]);
 			}
 		}
 
 		List<Vector2> yellowBest = new List<Vector2>();
-		int yellowMax = yellowValue.Min();
+		int yellowMin = yellowValue.Min();
 		for (int i = 0; i < fields.Count; ++i)
 		{
-			if (yellowValue[i] == yellowMax)
+			if (yellowValue[i] == yellowMin)
 			{
 				yellowBest.Add(fields[i]);
 			}
@@ -2142,22 +2141,22 @@ public class Board : MonoBehaviour
 
 		Vector2 p1 = new Vector2();
 
-		if (blueMax >= greenMax && blueMax >= redMax && blueMax >= yellowMax)
+		if (blueMin >= greenMin && blueMin >= redMin && blueMin >= yellowMin)
 		{
 			p1 = blueBest.Count > 0 ? blueBest[Random.Range(0, blueBest.Count)] : fields[Random.Range(0, fields.Count)];
 			_selectColor(GemColor.Blue);
 		}
-		else if (greenMax >= blueMax && greenMax >= redMax && greenMax >= yellowMax)
+		else if (greenMin >= blueMin && greenMin >= redMin && greenMin >= yellowMin)
 		{
 			p1 = greenBest.Count > 0 ? greenBest[Random.Range(0, greenBest.Count)] : fields[Random.Range(0, fields.Count)];
 			_selectColor(GemColor.Green);
 		}
-		else if (redMax >= greenMax && redMax >= blueMax && redMax >= yellowMax)
+		else if (redMin >= greenMin && redMin >= blueMin && redMin >= yellowMin)
 		{
 			p1 = redBest.Count > 0 ? redBest[Random.Range(0, redBest.Count)] : fields[Random.Range(0, fields.Count)];
 			_selectColor(GemColor.Red);
 		}
-		else if (yellowMax >= greenMax && yellowMax >= redMax && yellowMax >= blueMax)
+		else if (yellowMin >= greenMin && yellowMin >= redMin && yellowMin >= blueMin)
 		{
 			p1 = yellowBest.Count > 0 ? yellowBest[Random.Range(0, yellowBest.Count)] : fields[Random.Range(0, fields.Count)];
 			_selectColor(GemColor.Yellow);
