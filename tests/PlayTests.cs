@@ -5,8 +5,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>One test for each job in ../shared/JOBS.md, played as a user plays through the start program.</summary>
-public class JobTests : GameTest
+/// <summary>One test for each part of the game, played as a user plays through the start program.</summary>
+public class PlayTests : GameTest
 {
 	const string Bar = "Szorti/Final_Scene/";
 
