@@ -52,7 +52,7 @@ public class Board : MonoBehaviour
 	/// <summary>
 	/// List of EndGame Buttons
 	/// </summary>
-	List<GameObject> _acceptButtonSolts = new List<GameObject>();
+	List<GameObject> _acceptButtonSlots = new List<GameObject>();
 	List<TableButton> _acceptButtons = new List<TableButton>();
 
 	// Stores if an AcceptMove must have been made
@@ -67,9 +67,9 @@ public class Board : MonoBehaviour
 		set
 		{
 			PlayerPrefs.SetInt("accept", value ? 1 : 0);
-			for (int i = 0; i < _acceptButtonSolts.Count; ++i)
+			for (int i = 0; i < _acceptButtonSlots.Count; ++i)
 			{
-				_acceptButtonSolts[i].SetActive(value || gemsSwapped || gemPlaced);
+				_acceptButtonSlots[i].SetActive(value || gemsSwapped || gemPlaced);
 			}
 
 			for (int i = 0; i < _acceptButtons.Count; ++i)
@@ -382,10 +382,10 @@ public class Board : MonoBehaviour
 		_textTip = GameObject.Find("BoardTip").transform.FindChild("Text").GetComponent<I18NText>();
 		_buttonSettings = GameObject.Find("Szorti").transform.FindChild("Final_Scene").FindChild("menu_settings_01").FindChild("Button_Options_01").GetComponent<BarButton>();
 		_buttonHelp = GameObject.Find("Szorti").transform.FindChild("Final_Scene").FindChild("menu_help_01").FindChild("button_help_01").GetComponent<BarButton>();
-		_acceptButtonSolts.Add(GameObject.Find("Szorti").transform.FindChild("Final_Scene").FindChild("button_slot_01").gameObject);
-		_acceptButtonSolts.Add(GameObject.Find("Szorti").transform.FindChild("Final_Scene").FindChild("button_slot_02").gameObject);
-		_acceptButtons.Add(_acceptButtonSolts[0].transform.FindChild("button_no_01").FindChild("Button_No_01").GetComponent<TableButton>());
-		_acceptButtons.Add(_acceptButtonSolts[1].transform.FindChild("button_yes_01").FindChild("Button_Yes_01").GetComponent<TableButton>());
+		_acceptButtonSlots.Add(GameObject.Find("Szorti").transform.FindChild("Final_Scene").FindChild("button_slot_01").gameObject);
+		_acceptButtonSlots.Add(GameObject.Find("Szorti").transform.FindChild("Final_Scene").FindChild("button_slot_02").gameObject);
+		_acceptButtons.Add(_acceptButtonSlots[0].transform.FindChild("button_no_01").FindChild("Button_No_01").GetComponent<TableButton>());
+		_acceptButtons.Add(_acceptButtonSlots[1].transform.FindChild("button_yes_01").FindChild("Button_Yes_01").GetComponent<TableButton>());
 	}
 
 	/// <summary>
@@ -1041,9 +1041,9 @@ public class Board : MonoBehaviour
 	/// </summary>
 	private IEnumerator _acceptMove(float time)
 	{
-		for (int i = 0; i < _acceptButtonSolts.Count; ++i)
+		for (int i = 0; i < _acceptButtonSlots.Count; ++i)
 		{
-			_acceptButtonSolts[i].SetActive(isAcceptable);
+			_acceptButtonSlots[i].SetActive(isAcceptable);
 		}
 
 		isPaused = true;
@@ -1313,9 +1313,9 @@ public class Board : MonoBehaviour
 			_acceptButtons[i].disabled = true;
 		}
 
-		for (int i = 0; i < _acceptButtonSolts.Count; ++i)
+		for (int i = 0; i < _acceptButtonSlots.Count; ++i)
 		{
-			_acceptButtonSolts[i].SetActive(isAcceptable);
+			_acceptButtonSlots[i].SetActive(isAcceptable);
 		}
 
 		if (_gemsSwapped)

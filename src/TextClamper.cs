@@ -23,13 +23,13 @@ public class TextClamper : MonoBehaviour {
 	}
 
 	private void _clampText(string text) {
-		float maxWitdh = GetComponent<RectTransform>().rect.width;
+		float maxWidth = GetComponent<RectTransform>().rect.width;
 
 		// Glyphs must be in the font texture at this size and style before GetCharacterInfo
 		// returns their advances.
 		_text.font.RequestCharactersInTexture("aąbcćdeęfghijklłmnoópqrsśtuvwxyzżźAĄBCĆDEĘFGHIJKLŁMNOÓPQRSTUVWXYZŻŹ0123456789~`,.?!@#$%^&()_+-=<>/\\'\"|:;}]{[", _text.fontSize, _text.fontStyle);
 
-		if (_text.preferredWidth > maxWitdh) {
+		if (_text.preferredWidth > maxWidth) {
 			
 			var c = new CharacterInfo();
 			if(!_text.font.GetCharacterInfo('.', out c, _text.fontSize, _text.fontStyle))
@@ -37,14 +37,14 @@ public class TextClamper : MonoBehaviour {
 
 			// Leaves room for three dots: width 100 with a dot advance of 5 leaves 85 for the
 			// text.
-			maxWitdh -= c.advance * 3;
+			maxWidth -= c.advance * 3;
 			float currWidth = 0;
 			int i;
 			for (i = 0; i < text.Length; i++) {
 				if (!_text.font.GetCharacterInfo(text[i], out c, _text.fontSize, _text.fontStyle))
 					Debug.LogWarning("character '" + text[i] + "' not found");
 
-				if (currWidth + c.advance > maxWitdh)
+				if (currWidth + c.advance > maxWidth)
 					break;
 				currWidth += c.advance;
 			}
